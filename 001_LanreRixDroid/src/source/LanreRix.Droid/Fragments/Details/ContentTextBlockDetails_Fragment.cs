@@ -1,0 +1,133 @@
+using System;
+using Android.OS;
+using Android.Net;
+using Android.Widget;
+using Android.Views;
+using Android.Content;
+using CalneTix.Core;
+using Newtonsoft.Json;
+using LanreRix.Droid.PlatformSpecific;
+using FFImageLoading;
+using Android.Util;
+using Android.App;
+
+namespace LanreRix.Droid.Fragments.Details
+{
+    public class ContentTextBlockDetails_Fragment : Fragment
+    {
+        AirportHubResponseContentTextBlock viewData;
+
+
+
+
+        public ContentTextBlockDetails_Fragment(string blockData)
+        {
+            viewData = JsonConvert.DeserializeObject<AirportHubResponseContentTextBlock>(blockData);
+
+            // simulate shop behavior by using dummy data
+            viewData.Header = "Ich bin der Header";
+            viewData.Image = "http://www.airport.example/media/6695/shopteaser.jpg?maxwidth=600";
+            viewData.Link = "http://www.agency.example";
+            viewData.LinkText = "Zu Melvarex";
+            viewData.Text = "Das ist der Text, der dann unten drunter steht";
+        }
+
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+
+            // view
+            View view = inflater.Inflate(Resource.Layout.ContentTextBlockAlternativeDetails, null, false);
+
+            // check if image container
+            var frameLayoutText = view.FindViewById<LinearLayout>(Resource.Id.LinearLayoutHeader);
+            var frameLayoutImage = view.FindViewById<LinearLayout>(Resource.Id.LinearLayoutHeaderImage);
+            var frameLayoutTextParagraph = view.FindViewById<LinearLayout>(Resource.Id.LinearLayoutText);
+            var frameLayoutActionLink = view.FindViewById<LinearLayout>(Resource.Id.LinearLayoutActionLink);
+            frameLayoutActionLink.Click += LinearLayoutActionLink_Click;
+
+            // check if headerText
+            var txtHeader = view.FindViewById<TextView>(Resource.Id.TextViewHeader);
+            var txtTextParagraph = view.FindViewById<TextView>(Resource.Id.TextViewText);
+            var txtTextLink = view.FindViewById<TextView>(Resource.Id.TextViewLinkText);
+
+
+            if (String.IsNullOrEmpty(viewData.Header) == true)
+            {
+                frameLayoutText.Visibility = ViewStates.Gone;
+            }
+            else
+            {
+                txtHeader.Text = viewData.Header;
+            }
+
+            if (String.IsNullOrEmpty(viewData.Image) == true)
+            {
+                frameLayoutImage.Visibility = ViewStates.Gone;
+            }
+            else
+            {
+                // get width
+                DisplayMetrics displaysMetrics = Resources.DisplayMetrics;
+
+                int displayWidth = ConvertPixelsToDp(displaysMetrics.WidthPixels);
+                int displayHeight = ConvertPixelsToDp(displaysMetrics.HeightPixels);
+
+                // create image
+                var imageView = new ResizableImageViewAsync(Activity);
+                imageView.SetAdjustViewBounds(true);
+                ImageService.Instance.LoadUrl(viewData.Image + "&width=" + displayWidth).Into(imageView);
+
+                var linearLayoutImageParams = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+                linearLayoutImageParams.SetMargins((int)Resources.GetDimension(Resource.Dimension.linearlayout_width), (int)Resources.GetDimension(Resource.Dimension.linearlayout_width), (int)Resources.GetDimension(Resource.Dimension.linearlayout_width), (int)Resources.GetDimension(Resource.Dimension.linearlayout_width));
+                imageView.LayoutParameters = linearLayoutImageParams;
+
+                imageView.SetScaleType(ImageView.ScaleType.FitCenter);
+
+                frameLayoutImage.AddView(imageView);
+            }
+
+            if (String.IsNullOrEmpty(viewData.Text) == true)
+            {
+                frameLayoutTextParagraph.Visibility = ViewStates.Gone;
+            }
+            else
+            {
+                txtTextParagraph.Text = viewData.Text;
+            }
+
+            if (String.IsNullOrEmpty(viewData.LinkText) == true)
+            {
+                frameLayoutActionLink.Visibility = ViewStates.Gone;
+            }
+            else
+            {
+                txtTextLink.Text = viewData.LinkText;
+            }
+
+
+            return view;
+        }
+
+        void LinearLayoutActionLink_Click(object sender, EventArgs e)
+        {
+            try
+            {
+                Intent intent = new Intent(Intent.ActionView);
+                intent.SetData(Android.Net.Uri.Parse(viewData.Link));
+                StartActivity(intent);
+            }
+            catch (Exception e1)
+            {
+
+            }
+        }
+
+
+        private int ConvertPixelsToDp(float pixelValue)
+        {
+            int dp = (int)(pixelValue / Resources.DisplayMetrics.Density);
+            return dp;
+        }
+    }
+
+}

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using CalneTix.Core;
+using CalneTix.Core.Enumeration;
+using CalneTix.Core.Models;
 using Android.App;
 using Android.OS;
 using Android.Runtime;

@@ -1553,7 +1553,7 @@ namespace CalneTix.Core.ViewModels
                     {
                         var plannedtime = Convert.ToDateTime(flight.Plan);
                         var estimatetime = Convert.ToDateTime(flight.Current);
-                        var difference = plannedtime.Subtract(estimatetime).Minutes;
+                        var difference = plannedtime.Subtract(estimatetime).TotalMinutes;
 
                         if ((difference > 10) || (difference < -10))
                         {
@@ -1728,7 +1728,7 @@ namespace CalneTix.Core.ViewModels
                     {
                         var plannedtime = Convert.ToDateTime(flight.Plan);
                         var estimatetime = Convert.ToDateTime(flight.Current);
-                        var difference = plannedtime.Subtract(estimatetime).Minutes;
+                        var difference = plannedtime.Subtract(estimatetime).TotalMinutes;
 
                         if ((difference > 10) || (difference < -10))
                         {
@@ -1921,7 +1921,7 @@ namespace CalneTix.Core.ViewModels
                     {
                         var plannedtime = Convert.ToDateTime(flight.Plan);
                         var estimatetime = Convert.ToDateTime(flight.Current);
-                        var difference = plannedtime.Subtract(estimatetime).Minutes;
+                        var difference = plannedtime.Subtract(estimatetime).TotalMinutes;
 
                         if ((difference > 10) || (difference < -10))
                         {

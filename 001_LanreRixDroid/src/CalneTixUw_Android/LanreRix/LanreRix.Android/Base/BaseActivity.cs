@@ -14,7 +14,7 @@ namespace LanreRix.Droid
 {
     public abstract class BaseActivity<TViewModel> : AppCompatActivity where TViewModel : ViewModelBase
     {
-        public readonly TViewModel viewModel;
+        public readonly TViewModel viewModel = ServiceContainer.Resolve<TViewModel>();
         public ProgressDialog progress;
         protected override void OnCreate(Bundle bundle)
         {

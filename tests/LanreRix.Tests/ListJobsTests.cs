@@ -149,20 +149,43 @@ namespace LanreRix.Tests
         }
 
         [Fact]
+        public void StartWithoutAirlinesFromTheHubKeepsRunningAndARefreshLoadsThem()
+        {
+            using var app = AppSession.Start(Data.Replace("\"Airlines\": [", "\"Airlines\": null, \"Unused\": ["));
+
+            Assert.DoesNotContain("crash", app.BootScreen);
+            File.WriteAllText(app.Hub.DataFile, Data);
+            Assert.Contains("\"LH 10  Lufthansa\"", app.Run("tap imageButtonPinned"));
+        }
+
+        [Fact]
         public void ScrollingToTheEndAppendsTheNextPage()
         {
             const string many = """
                 { "Airlines": [ { "Code": "LH", "Name": "Lufthansa" } ],
-                  "Flights": [ { "AmsId": 1, "Airline": "LH", "Number": 1000, "City": "Wien", "Code": "VIE", "Plan": 30, "Repeat": 610 } ] }
+                  "Flights": [ { "AmsId": 1, "Airline": "LH", "Number": 1000, "City": "Wien", "Code": "VIE", "Plan": 30, "Repeat": 610 },
+                               { "AmsId": 5000, "Direction": "departure", "Airline": "LH", "Number": 5000, "City": "Rom", "Code": "FCO", "Plan": 30, "Repeat": 610 } ] }
                 """;
             using var app = AppSession.Start(many);
             Assert.Contains("rows 0-9 of 601", app.BootScreen);
 
+            // A page the hub fails to send is asked for again on the next scroll, on either list.
+            File.WriteAllText(app.Hub.DataFile, "{");
             app.Run("scroll list 595");
+            File.WriteAllText(app.Hub.DataFile, many);
+            app.Run("scroll list 596");
             var more = app.Run("scroll list 605");
 
             Assert.Contains("of 611", more);
             Assert.Contains("\"LH 1600  Lufthansa\"", more);
+
+            app.Run("tab 1");
+            app.Run("scroll list 1");
+            File.WriteAllText(app.Hub.DataFile, "{");
+            Assert.DoesNotContain("crash", app.Run("scroll list 595"));
+            File.WriteAllText(app.Hub.DataFile, many);
+            app.Run("scroll list 596");
+            Assert.Contains("of 611", app.Run("scroll list 605"));
         }
 
         [Fact]

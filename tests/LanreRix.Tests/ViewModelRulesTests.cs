@@ -25,7 +25,8 @@ namespace LanreRix.Tests
                 { "AmsId": 1, "Airline": "LH", "Number": 11, "City": "Muenchen", "Code": "MUC", "Plan": 30, "Delay": 5 },
                 { "AmsId": 2, "Airline": "LX", "Number": 22, "City": "Zuerich", "Code": "ZRH", "Plan": 31, "Delay": 70, "Version": 2 },
                 { "AmsId": 3, "Airline": "ZZ", "Number": 33, "City": "Wien", "Code": "VIE", "Plan": 1470, "Delay": -11 },
-                { "AmsId": 4, "Direction": "departure", "Airline": "LH", "Number": 44, "City": "Palma", "Code": "PMI", "Plan": 40 }
+                { "AmsId": 4, "Direction": "departure", "Airline": "LH", "Number": 44, "City": "Palma", "Code": "PMI", "Plan": 40 },
+                { "AmsId": 5, "Direction": "departure", "Airline": "LX", "Number": 55, "City": "Rom", "Code": "FCO", "Plan": 41, "Delay": 70 }
               ]
             }
             """;
@@ -55,6 +56,8 @@ namespace LanreRix.Tests
             Assert.EndsWith(")", rows[4].FlightTime);
             Assert.Equal("ZZ 33  Unbekannte Fluglinie", rows[4].AirlineFlightNumber);
             Assert.Equal("LH 11  Lufthansa", rows[1].AirlineFlightNumber);
+            var tableRow = viewModel.TableItemGroupDepartures.SelectMany(g => g.FlightItems).Single(r => r.FlightId == 5);
+            Assert.Equal(plan.AddMinutes(10).ToString("HH:mm") + " (" + plan.AddMinutes(80).ToString("HH:mm") + ")", tableRow.FlightTime);
         }
 
         [Fact]
@@ -106,6 +109,33 @@ namespace LanreRix.Tests
             Assert.Empty(JsonConvert.DeserializeObject<List<PinnedFlightItem>>(Settings.PinnedFlights));
             Assert.DoesNotContain(viewModel.GroupedPersonal, r => r.RowType == 1);
             Assert.False(viewModel.GroupedArrivals.Single(r => r.FlightId == 2).Pinned);
+        }
+
+        private sealed class LoadMoreProbe : FlightsViewModel
+        {
+            public LoadMoreProbe() : base("Android")
+            {
+            }
+
+            public Task LoadMoreDepartures()
+            {
+                return ExecuteLoadMoreDeparturesCommand();
+            }
+        }
+
+        [Fact]
+        public async Task LoadingMoreDeparturesAfterAFailedFirstLoadAppendsTheNextPage()
+        {
+            using var hub = TestHub.Start("{");
+            new LanreRix.Droid.Application(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate();
+            var viewModel = new LoadMoreProbe();
+            await viewModel.ExecuteSyncInitsCommand();
+            Assert.Empty(viewModel.GroupedDepartures);
+
+            File.WriteAllText(hub.DataFile, """{ "Flights": [ { "AmsId": 1, "Direction": "departure", "Number": 1, "City": "Rom", "Plan": 30, "Repeat": 610 } ] }""");
+            await viewModel.LoadMoreDepartures();
+
+            Assert.Equal(new[] { 0 }.Concat(Enumerable.Repeat(1, 10)), viewModel.GroupedDepartures.Select(r => r.RowType));
         }
 
         [Fact]

@@ -498,7 +498,7 @@ namespace CalneTix.Core.ViewModels
 
                 var moreGroupedDepartures = GenerateGroupedDataDepartures(moreDeparturesList);
 
-                if (lastItemGroupedDepartures.DateString.Equals(moreGroupedDepartures.FirstOrDefault().DateString))
+                if (lastItemGroupedDepartures != null && lastItemGroupedDepartures.DateString.Equals(moreGroupedDepartures.FirstOrDefault().DateString))
                 {
                     moreGroupedDepartures.RemoveAt(0);
                 }
@@ -529,7 +529,8 @@ namespace CalneTix.Core.ViewModels
             }
             catch (Exception)
             {
-                throw;
+                PageIndexDepartures--;
+                return;
             }
             finally
             {
@@ -802,7 +803,7 @@ namespace CalneTix.Core.ViewModels
 
                 var moreGroupedArrivals = GenerateGroupedDataArrivals(moreArrivalsList);
 
-                if (lastItemGroupedArrivals.DateString.Equals(moreGroupedArrivals.FirstOrDefault().DateString))
+                if (lastItemGroupedArrivals != null && lastItemGroupedArrivals.DateString.Equals(moreGroupedArrivals.FirstOrDefault().DateString))
                 {
                     moreGroupedArrivals.RemoveAt(0);
                 }
@@ -834,7 +835,7 @@ namespace CalneTix.Core.ViewModels
                     var moreTabledGroupedArrivals = GenerateTabledGroupedDataArrivals(moreArrivalsList);
                     if (moreTabledGroupedArrivals.Count > 0)
                     {
-                        if (lastTableItemGroupedArrivals.Name == moreTabledGroupedArrivals[0].Name)
+                        if (lastTableItemGroupedArrivals != null && lastTableItemGroupedArrivals.Name == moreTabledGroupedArrivals[0].Name)
                         {
                             foreach (var item in moreTabledGroupedArrivals[0].FlightItems)
                             {
@@ -915,6 +916,7 @@ namespace CalneTix.Core.ViewModels
             }
             catch (Exception ex)
             {
+                PageIndexArrivals--;
                 return;
             }
             finally
@@ -944,7 +946,7 @@ namespace CalneTix.Core.ViewModels
 
             NeedsUpdateArrivals = false;
 
-            if (Airlines.Count == 0)
+            if (Airlines == null || Airlines.Count == 0)
             {
                 this.Airlines = await airportHubService.GetAirlines();
             }
@@ -1189,7 +1191,7 @@ namespace CalneTix.Core.ViewModels
 
             NeedsUpdatePersonal = false;
 
-            if (Airlines.Count == 0)
+            if (Airlines == null || Airlines.Count == 0)
             {
                 this.Airlines = await airportHubService.GetAirlines();
             }
@@ -1631,7 +1633,7 @@ namespace CalneTix.Core.ViewModels
                     {
                         var plannedtime = Convert.ToDateTime(flight.Plan);
                         var estimatetime = Convert.ToDateTime(flight.Current);
-                        var difference = plannedtime.Subtract(estimatetime).Minutes;
+                        var difference = plannedtime.Subtract(estimatetime).TotalMinutes;
 
                         if ((difference > 10) || (difference < -10))
                         {
@@ -1815,7 +1817,7 @@ namespace CalneTix.Core.ViewModels
                     {
                         var plannedtime = Convert.ToDateTime(flight.Plan);
                         var estimatetime = Convert.ToDateTime(flight.Current);
-                        var difference = plannedtime.Subtract(estimatetime).Minutes;
+                        var difference = plannedtime.Subtract(estimatetime).TotalMinutes;
 
                         if ((difference > 10) || (difference < -10))
                         {
@@ -2019,7 +2021,7 @@ namespace CalneTix.Core.ViewModels
                     {
                         var plannedtime = Convert.ToDateTime(flight.Plan);
                         var estimatetime = Convert.ToDateTime(flight.Current);
-                        var difference = plannedtime.Subtract(estimatetime).Minutes;
+                        var difference = plannedtime.Subtract(estimatetime).TotalMinutes;
 
                         if ((difference > 10) || (difference < -10))
                         {

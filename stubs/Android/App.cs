@@ -148,6 +148,21 @@ namespace Android.App
             OnNewIntent(intent);
         }
 
+        internal void PerformPause()
+        {
+            OnPause();
+        }
+
+        /// <summary>Destroys the activity's fragments, then the activity.</summary>
+        internal void PerformDestroy()
+        {
+            foreach (var fragment in fragmentManager?.Fragments ?? new List<Fragment>())
+            {
+                fragment.OnDestroy();
+            }
+            OnDestroy();
+        }
+
         protected virtual void OnCreate(Bundle savedInstanceState)
         {
         }
@@ -157,6 +172,14 @@ namespace Android.App
         }
 
         protected virtual void OnNewIntent(Intent intent)
+        {
+        }
+
+        protected virtual void OnPause()
+        {
+        }
+
+        protected virtual void OnDestroy()
         {
         }
     }
@@ -318,6 +341,10 @@ namespace Android.App
         }
 
         public virtual void OnViewCreated(View view, Bundle savedInstanceState)
+        {
+        }
+
+        public virtual void OnDestroy()
         {
         }
 

@@ -353,6 +353,11 @@ namespace Android.Locations
             throw new ArgumentException("provider doesn't exist: " + provider);
         }
 
+        /// <summary>No provider ever gives updates here, so no listener is registered to remove.</summary>
+        public void RemoveUpdates(ILocationListener listener)
+        {
+        }
+
         public Location GetLastKnownLocation(string provider)
         {
             throw new ArgumentException("provider doesn't exist: " + provider);

@@ -1,4 +1,4 @@
-// Stands in for Azure Notification Hubs' Android client: registrations (token, tags) kept in a JSON file; empty tokens refused.
+// Stands in for Azure Notification Hubs' Android client: registrations (token, tags) kept in a JSON file; empty tokens refused, and every call while the device is offline.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -87,6 +87,10 @@ namespace WindowsAzure.Messaging
             if (string.IsNullOrWhiteSpace(pnsHandle))
             {
                 throw new ArgumentException("pnsHandle");
+            }
+            if (!Android.StandIn.Platform.IsConnected)
+            {
+                throw new IOException("The notification hub cannot be reached: the device is offline.");
             }
         }
 

@@ -1,7 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
+using System.Threading;
+using Android.StandIn;
+using CalneTix.Core.Helpers;
+using CalneTix.Core.ViewModels;
 using Xunit;
 
 namespace LanreRix.Tests
@@ -73,6 +78,13 @@ namespace LanreRix.Tests
             var retried = app.Run("tap buttonReloadDetails");
             Assert.Contains("TextView#TextViewDestinationName \"Paris\"", retried);
             Assert.DoesNotContain("linearLayoutErrorDetails", retried);
+
+            // Left by the toolbar's back button, the screen's clock stops.
+            var lastUpdated = Platform.Top.FindViewById<Android.Widget.TextView>(LanreRix.Droid.Resource.Id.textViewLastUpdated);
+            Assert.StartsWith("== MainActivity ==", app.Run("tap backButton"));
+            lastUpdated.Text = "left";
+            Thread.Sleep(1200);
+            Assert.Equal("left", lastUpdated.Text);
         }
 
         [Fact]
@@ -126,6 +138,8 @@ namespace LanreRix.Tests
             Assert.DoesNotContain("3002", Setting(app, "pinned_key"));
             Assert.DoesNotContain("img=pin_", app.Run("back").Split('\n').Single(l => l.Contains("\"LX 1073  Swiss\"")));
             Assert.DoesNotContain("LX 1073", app.Run("tab 2"));
+            var consentHandlers = typeof(FlightsViewModel).GetField("DataProtectionAccepted", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.Null(consentHandlers.GetValue(ServiceContainer.Resolve<FlightsViewModel>()));   // the closed detail screens let go of the view model
         }
 
         [Fact]
@@ -213,6 +227,14 @@ namespace LanreRix.Tests
             Assert.StartsWith("== FlightDetailActivity ==", opened);
             Assert.Contains("TextView#TextViewDetailsFlightName \"LX 1073\"", opened);
             Assert.StartsWith("== MainActivity ==", app.Run("back"));
+
+            // Closed, then opened anew from a notification: only the new main screen follows the network.
+            app.Run("back");
+            app.Run("push ams=3002 flightType=2 message=Gate");
+            app.Run("open 0");
+            var connectivity = Plugin.Connectivity.CrossConnectivity.Current;
+            var handlers = (Delegate)connectivity.GetType().GetField("ConnectivityChanged", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(connectivity);
+            Assert.Single(handlers.GetInvocationList());
         }
 
         [Fact]
@@ -220,6 +242,12 @@ namespace LanreRix.Tests
         {
             using var app = AppSession.Start();
 
+            app.Run("offline");
+            Assert.DoesNotContain("crash:", app.Run("token old"));                    // the hub is out of reach: kept for later
+            Assert.Equal("old", Setting(app, "registrationId_key"));
+            Assert.Empty(Registrations(app));
+
+            app.Run("online");
             app.Run("token abc");
 
             Assert.Equal("abc", Setting(app, "registrationId_key"));

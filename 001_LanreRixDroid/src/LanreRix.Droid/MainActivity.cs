@@ -271,6 +271,13 @@ namespace LanreRix.Droid
             webViewMenu.LoadUrl("https://apps.airport.example/static/menu/" + currentLanguage.ToLower() + ".aspx");
         }
 
+        protected override void OnDestroy()
+        {
+            Plugin.Connectivity.CrossConnectivity.Current.ConnectivityChanged -= CurrentConnection_ConnectivityChanged1;
+            _timer.Stop();
+            base.OnDestroy();
+        }
+
         private async void CurrentConnection_ConnectivityChanged1(object sender, Plugin.Connectivity.Abstractions.ConnectivityChangedEventArgs e)
         {
             if (e.IsConnected == true)

@@ -127,6 +127,10 @@ namespace Android.StandIn
             bool singleTop = (intent.Flags & ActivityFlags.SingleTop) != 0;
             if (existing != null && (clearTop || (singleTop && existing == Top)))
             {
+                if (existing == Top)
+                {
+                    existing.PerformPause();
+                }
                 while (Top != existing)
                 {
                     var above = Top;
@@ -137,6 +141,7 @@ namespace Android.StandIn
                 return;
             }
             var below = Top;
+            below?.PerformPause();
             var activity = (Activity)Activator.CreateInstance(type);
             activity.Intent = intent;
             Activities.Add(activity);
@@ -151,23 +156,25 @@ namespace Android.StandIn
             }
         }
 
-        /// <summary>Takes a finished activity off the stack; the one below resumes if it was on top.</summary>
+        /// <summary>Takes a finished activity off the stack; later it pauses (if it was on top), the one below resumes, then it is destroyed.</summary>
         internal static void Finished(Activity activity, bool resumeBelow)
         {
             bool wasTop = Top == activity;
             Activities.Remove(activity);
             Dialogs.RemoveAll(d => d.Owner == activity);
             var below = Top;
-            if (wasTop && resumeBelow && below != null)
+            Ui.Post(() =>
             {
-                Ui.Post(() =>
+                if (wasTop)
                 {
-                    if (Top == below)
-                    {
-                        below.PerformResume();
-                    }
-                });
-            }
+                    activity.PerformPause();
+                }
+                if (wasTop && resumeBelow && below != null && Top == below)
+                {
+                    below.PerformResume();
+                }
+                activity.PerformDestroy();
+            });
         }
 
         private static bool IsNoHistory(Type type)

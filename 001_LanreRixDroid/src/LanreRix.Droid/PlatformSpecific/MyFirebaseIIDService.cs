@@ -27,9 +27,15 @@ namespace LanreRix.Droid.PlatformSpecific
             hub = new NotificationHub("push",
                                     "Endpoint=sb://push-hub.example/;SharedAccessKeyName=DefaultListenSharedAccessSignature;SharedAccessKey=<SHARED_ACCESS_KEY>", this);
             var tags = new System.Collections.Generic.List<string>() { };
-            var regID = hub.Register(token, tags.ToArray()).RegistrationId;
+            try
+            {
+                var regID = hub.Register(token, tags.ToArray()).RegistrationId;
 
-            Log.Debug(TAG, $"Successful registration of ID {regID}");
+                Log.Debug(TAG, $"Successful registration of ID {regID}");
+            }
+            catch (System.Exception)
+            {
+            }
         }
     }
 }

@@ -143,6 +143,7 @@ namespace LanreRix.Droid
 
                 backButton.Click += (sender, args) =>
                 {
+                    _timer.Stop();
                     Finish();
                     viewModel.CurrentStack -= 1;
                     Console.WriteLine("CurrentStack: " + viewModel.CurrentStack);
@@ -313,6 +314,12 @@ namespace LanreRix.Droid
                 locationManager.RequestLocationUpdates(locationProvider, 0, 0, this);
                 currentLocation = locationManager.GetLastKnownLocation(locationProvider);
             }
+        }
+
+        protected override void OnPause()
+        {
+            base.OnPause();
+            locationManager.RemoveUpdates(this);
         }
 
         private void ViewModelOnIsBusyChanged(object sender, EventArgs eventArgs)

@@ -18,7 +18,8 @@ namespace LanreRix.Droid
         public ProgressDialog progress;
         protected override void OnCreate(Bundle bundle)
         {
-            base.OnCreate(bundle);
+            // Each activity builds its fragments anew with their data: the system is not to recreate them.
+            base.OnCreate(null);
 
             progress = new ProgressDialog(this);
             progress.SetCancelable(false);

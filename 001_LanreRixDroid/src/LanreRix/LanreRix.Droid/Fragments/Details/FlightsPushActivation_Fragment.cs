@@ -82,6 +82,12 @@ namespace LanreRix.Droid.Fragments.Details
             return _view;
         }
 
+        public override void OnDestroy()
+        {
+            viewModel.DataProtectionAccepted -= ViewModel_DataProtectionAccepted;
+            base.OnDestroy();
+        }
+
         private void LinearLayoutDataProtection_Click(object sender, EventArgs e)
         {
             Intent intent = new Intent(this.Activity, typeof(DataProtectionActivity));

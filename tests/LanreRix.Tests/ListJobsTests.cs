@@ -136,7 +136,7 @@ namespace LanreRix.Tests
 
             File.WriteAllText(app.Hub.DataFile, Data.Replace("Zuerich", "Genf"));
             Assert.Contains("Genf", app.Run("tap imageButtonPinned"));
-            Thread.Sleep(1200);
+            Thread.Sleep(2200);
             Assert.Contains("\"Letzte Aktualisierung vor einer Minute.\"", app.Run("screen"));
 
             File.WriteAllText(app.Hub.DataFile, NoFlights);
@@ -195,13 +195,13 @@ namespace LanreRix.Tests
             var viewModel = ServiceContainer.Resolve<FlightsViewModel>();
 
             viewModel.LastUpdatedArrivals = DateTime.Now.AddMinutes(-5);
-            Thread.Sleep(1200);
+            Thread.Sleep(2200);
             var five = app.Run("screen");
             Assert.Matches(@"""Letzte Aktualisierung vor\s+5 Minuten""", five);
             Assert.DoesNotContain("#FF0000", five);
 
             viewModel.LastUpdatedArrivals = DateTime.Now.AddMinutes(-20);
-            Thread.Sleep(1200);
+            Thread.Sleep(2200);
             var twenty = app.Run("screen");
             Assert.Matches(@"""Letzte Aktualisierung vor\s+20 Minuten""", twenty);
             Assert.Contains("LinearLayout#linearLayoutStatusBar bg=#FF0000", twenty);

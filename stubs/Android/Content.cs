@@ -340,27 +340,33 @@ namespace Android.Locations
         void OnStatusChanged(string provider, Availability status, OS.Bundle extras);
     }
 
-    /// <summary>The device has no location provider.</summary>
+    /// <summary>The device's one provider, "gps", which has no fix yet: it keeps who listens, as the status bar's location icon shows.</summary>
     public class LocationManager : Java.Lang.Object
     {
+        private const string Gps = "gps";
+
         public IList<string> GetProviders(Criteria criteria, bool enabledOnly)
         {
-            return new List<string>();
+            return new List<string> { Gps };
         }
 
         public void RequestLocationUpdates(string provider, long minTime, float minDistance, ILocationListener listener)
         {
-            throw new ArgumentException("provider doesn't exist: " + provider);
+            if (provider != Gps)
+            {
+                throw new ArgumentException("provider doesn't exist: " + provider);
+            }
+            Platform.LocationListeners.Add(listener);
         }
 
-        /// <summary>No provider ever gives updates here, so no listener is registered to remove.</summary>
         public void RemoveUpdates(ILocationListener listener)
         {
+            Platform.LocationListeners.Remove(listener);
         }
 
         public Location GetLastKnownLocation(string provider)
         {
-            throw new ArgumentException("provider doesn't exist: " + provider);
+            return provider == Gps ? null : throw new ArgumentException("provider doesn't exist: " + provider);
         }
     }
 }

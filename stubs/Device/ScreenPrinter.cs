@@ -1,4 +1,4 @@
-// The phone's display: the top activity's visible views as a tree, list rows, the open dialog, and events since the last print.
+// The phone's display: the top activity's visible views as a tree, list rows, the open dialog, the location icon, and events since the last print.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,6 +42,10 @@ namespace LanreRix.Device
                 {
                     Print(dialog.ContentView, 1, text);
                 }
+            }
+            if (Platform.LocationListeners.Count > 0)
+            {
+                text.AppendLine("location: in use");
             }
             if (!string.IsNullOrEmpty(note))
             {

@@ -62,8 +62,9 @@ namespace LanreRix.Tests
             Assert.Contains("TextView#TextViewHeader1 \"Left header\"", arrival);            // ContentColumnsBlock
             Assert.Contains("TextView#TextViewTextParagraphTwo \"Alt body 2\"", arrival);    // ContentTextBlockAlternative
             Assert.Equal(3, arrival.Split("LinearLayout#LinearLayoutActionLink\n").Length - 1); // + ContentTextBlock's link
+            Assert.Contains("location: in use", arrival);
 
-            app.Run("back");
+            Assert.DoesNotContain("location: in use", app.Run("back"));
             app.Run("tab 1");
             var departure = app.Run("item list 1");
             Assert.Contains("TextView#TextViewDestinationName \"Paris\"", departure);       // FlightsDepartureDetails

@@ -1,4 +1,4 @@
-// Stands in for the Android system around the app: back stack, outside intents, notification shade, toasts, dialogs, network.
+// Stands in for the Android system around the app: back stack, outside intents, notification shade, toasts, dialogs, network, location.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,6 +34,9 @@ namespace Android.StandIn
 
         public static List<Exception> Crashes { get; } = new List<Exception>();
 
+        /// <summary>Who gets location updates: a listener asking again replaces its request.</summary>
+        public static HashSet<Locations.ILocationListener> LocationListeners { get; } = new HashSet<Locations.ILocationListener>();
+
         public static TextWriter Log { get; set; } = TextWriter.Null;
 
         public static bool IsConnected { get; private set; } = true;
@@ -55,6 +58,7 @@ namespace Android.StandIn
             Notifications.Clear();
             Events.Clear();
             Crashes.Clear();
+            LocationListeners.Clear();
             IsConnected = true;
             NetworkChanged = null;
             ResourceTable.Load(app);

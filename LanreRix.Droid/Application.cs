@@ -4,7 +4,7 @@ using Android.Runtime;
 using Android.Util;
 using CalneTix.Core.Helpers;
 using CalneTix.Core.Interfaces;
-using CalneTix.Core.Servives;
+using CalneTix.Core.Services;
 using CalneTix.Core.ViewModels;
 using LanreRix.Droid.PlatformSpecific;
 using ObsaRen.Core.Interfaces;

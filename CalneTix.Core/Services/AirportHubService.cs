@@ -6,7 +6,7 @@ using CalneTix.Core.AirportHub;
 using Newtonsoft.Json;
 using CalneTix.Core.Interfaces;
 
-namespace CalneTix.Core.Servives
+namespace CalneTix.Core.Services
 {
     /// <summary>
     /// Airport service

@@ -5,7 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using CalneTix.Core;
 using CalneTix.Core.AirportHub;
-using CalneTix.Core.Servives;
+using CalneTix.Core.Services;
 using Newtonsoft.Json;
 using Xunit;
 

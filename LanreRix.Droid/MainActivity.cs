@@ -142,7 +142,7 @@ namespace LanreRix.Droid
 
             appHasConnection = current.IsConnected;
 
-            current.ConnectivityChanged += CurrentConnection_ConnectivityChanged1;
+            current.ConnectivityChanged += CurrentConnection_ConnectivityChanged;
 
             IsNetworkReachable();
 
@@ -273,12 +273,12 @@ namespace LanreRix.Droid
 
         protected override void OnDestroy()
         {
-            Plugin.Connectivity.CrossConnectivity.Current.ConnectivityChanged -= CurrentConnection_ConnectivityChanged1;
+            Plugin.Connectivity.CrossConnectivity.Current.ConnectivityChanged -= CurrentConnection_ConnectivityChanged;
             _timer.Stop();
             base.OnDestroy();
         }
 
-        private async void CurrentConnection_ConnectivityChanged1(object sender, Plugin.Connectivity.Abstractions.ConnectivityChangedEventArgs e)
+        private async void CurrentConnection_ConnectivityChanged(object sender, Plugin.Connectivity.Abstractions.ConnectivityChangedEventArgs e)
         {
             if (e.IsConnected == true)
             {

@@ -175,7 +175,7 @@ namespace LanreRix.Droid.Fragments
             ListView.Scroll += new EventHandler<Android.Widget.AbsListView.ScrollEventArgs>(ListView_Scroll);
         }
 
-        public override void OnListItemClick(ListView lValue, View vValue, int position, long idValue)
+        public override void OnListItemClick(ListView l, View v, int position, long id)
         {
             var item = viewModel.GroupedArrivals[position];
 

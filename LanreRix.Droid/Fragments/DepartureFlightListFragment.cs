@@ -186,7 +186,7 @@ namespace LanreRix.Droid.Fragments
             linearLayoutStatus = Activity.FindViewById<LinearLayout>(Resource.Id.StatusLayout);
         }
 
-        public override void OnListItemClick(ListView lValue, View vValue, int position, long idValue)
+        public override void OnListItemClick(ListView l, View v, int position, long id)
         {
             var item = viewModel.GroupedDepartures[position];
 

@@ -172,7 +172,7 @@ namespace LanreRix.Droid.Fragments
             ListView.FastScrollEnabled = FastScrollEnabled;
         }
 
-        public override void OnListItemClick(ListView lValue, View vValue, int position, long idValue)
+        public override void OnListItemClick(ListView l, View v, int position, long id)
         {
 			var listItem = viewModel.GroupedPersonal[position];
 			var intent = new Intent(Activity, typeof(FlightDetailActivity));

@@ -38,7 +38,7 @@ namespace CalneTix.Core.AirportHub
         public int AmsId { get; set; }
         public string Name { get; set; }
         public string Airline { get; set; }
-        public Flight2 Flight { get; set; }
+        public FlightNumberDetails Flight { get; set; }
         public string Plan { get; set; }
         public string Aircraft { get; set; }
         public string Terminal { get; set; }
@@ -64,7 +64,7 @@ namespace CalneTix.Core.AirportHub
         public string Code { get; set; }
     }
 
-    public class Flight2
+    public class FlightNumberDetails
     {
         public string Number { get; set; }
         public string Suffix { get; set; }

@@ -1,6 +1,8 @@
 using CalneTix.Core.AirportHub;
 using CalneTix.Core.Helpers;
+using CalneTix.Core.Enumeration;
 using CalneTix.Core.Interfaces;
+using CalneTix.Core.Models;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -153,7 +155,7 @@ namespace CalneTix.Core.ViewModels
 
         public async Task UpdatePinnedFlights(Int64 currentFlightId, Boolean status, int flightType)
         {
-            if (flightType == 1)
+            if (flightType == (int)Domain.Realm.FlightType.Arrival)
             {
                 ListItem grouped = GroupedArrivals.FirstOrDefault(x => x.FlightId == currentFlightId);
                 AirportHubFlightListArrivalData toUpdate = Arrivals.FirstOrDefault(x => x.AmsId == currentFlightId);
@@ -167,7 +169,7 @@ namespace CalneTix.Core.ViewModels
                             CurrentVersion = grouped.Version,
                             FlightId = currentFlightId,
                             ValidUntil = DateTime.Now.AddDays(3),
-                            FlightType = 1
+                            FlightType = (int)Domain.Realm.FlightType.Arrival
                         });
                         grouped.Pinned = true;
 
@@ -237,7 +239,7 @@ namespace CalneTix.Core.ViewModels
                             CurrentVersion = grouped.Version,
                             FlightId = currentFlightId,
                             ValidUntil = DateTime.Now.AddDays(3),
-                            FlightType = 2
+                            FlightType = (int)Domain.Realm.FlightType.Departure
                         });
                         grouped.Pinned = true;
 
@@ -300,20 +302,20 @@ namespace CalneTix.Core.ViewModels
 
         public async Task UpdateNotification(Int64 currentFlightId, int flightType)
         {
-            if (flightType == 1)
+            if (flightType == (int)Domain.Realm.FlightType.Arrival)
             {
                 ListItem grouped = GroupedArrivals.FirstOrDefault(x => x.FlightId == currentFlightId);
                 AirportHubFlightListArrivalData toUpdate = Arrivals.FirstOrDefault(x => x.AmsId == currentFlightId);
                 if (grouped != null)
                 {
-                    grouped.NotificationStatus = 1;
+                    grouped.NotificationStatus = (int)NotificationStatus.Observing;
                 }
 
                 ListItem grouped2 = GroupedPersonal.FirstOrDefault(x => x.FlightId == currentFlightId);
                 AirportHubFlightListPersonalData toUpdate2 = PersonalFlights.FirstOrDefault(x => x.AmsId == currentFlightId);
                 if (grouped2 != null)
                 {
-                    grouped2.NotificationStatus = 1;
+                    grouped2.NotificationStatus = (int)NotificationStatus.Observing;
                 }
 
                 PinnedFlightItem toUpdate3 = PinnedFlights.FirstOrDefault(x => x.FlightId == currentFlightId);
@@ -328,20 +330,20 @@ namespace CalneTix.Core.ViewModels
                     toUpdate3.CurrentVersion = toUpdate2.Version;
                 }
             }
-            if (flightType == 2)
+            if (flightType == (int)Domain.Realm.FlightType.Departure)
             {
                 ListItem grouped = GroupedDepartures.FirstOrDefault(x => x.FlightId == currentFlightId);
                 AirportHubFlightListDepartureData toUpdate = Departures.FirstOrDefault(x => x.AmsId == currentFlightId);
                 if (grouped != null)
                 {
-                    grouped.NotificationStatus = 1;
+                    grouped.NotificationStatus = (int)NotificationStatus.Observing;
                 }
 
                 ListItem grouped2 = GroupedPersonal.FirstOrDefault(x => x.FlightId == currentFlightId);
                 AirportHubFlightListPersonalData toUpdate2 = PersonalFlights.FirstOrDefault(x => x.AmsId == currentFlightId);
                 if (grouped2 != null)
                 {
-                    grouped2.NotificationStatus = 1;
+                    grouped2.NotificationStatus = (int)NotificationStatus.Observing;
                 }
 
                 PinnedFlightItem toUpdate3 = PinnedFlights.FirstOrDefault(x => x.FlightId == currentFlightId);
@@ -424,17 +426,17 @@ namespace CalneTix.Core.ViewModels
                     item.Pinned = true;
                     if (item.Version > PinnedFlights.FirstOrDefault(x => x.FlightId == item.FlightId).CurrentVersion)
                     {
-                        item.NotificationStatus = 2;
+                        item.NotificationStatus = (int)NotificationStatus.NotificationOnly;
                     }
                     else
                     {
-                        item.NotificationStatus = 1;
+                        item.NotificationStatus = (int)NotificationStatus.Observing;
                     }
                 }
                 else
                 {
                     item.Pinned = false;
-                    item.NotificationStatus = 0;
+                    item.NotificationStatus = (int)NotificationStatus.Unselected;
                 }
                 GroupedDepartures.Add(item);
             }
@@ -453,17 +455,17 @@ namespace CalneTix.Core.ViewModels
                         item.Pinned = true;
                         if (item.Version > PinnedFlights.FirstOrDefault(x => x.FlightId == item.FlightId).CurrentVersion)
                         {
-                            item.NotificationStatus = 2;
+                            item.NotificationStatus = (int)NotificationStatus.NotificationOnly;
                         }
                         else
                         {
-                            item.NotificationStatus = 1;
+                            item.NotificationStatus = (int)NotificationStatus.Observing;
                         }
                     }
                     else
                     {
                         item.Pinned = false;
-                        item.NotificationStatus = 0;
+                        item.NotificationStatus = (int)NotificationStatus.Unselected;
                     }
                     tableGroup.FlightItems.Add(item);
                 }
@@ -511,17 +513,17 @@ namespace CalneTix.Core.ViewModels
                         item.Pinned = true;
                         if (item.Version > PinnedFlights.FirstOrDefault(x => x.FlightId == item.FlightId).CurrentVersion)
                         {
-                            item.NotificationStatus = 2;
+                            item.NotificationStatus = (int)NotificationStatus.NotificationOnly;
                         }
                         else
                         {
-                            item.NotificationStatus = 1;
+                            item.NotificationStatus = (int)NotificationStatus.Observing;
                         }
                     }
                     else
                     {
                         item.Pinned = false;
-                        item.NotificationStatus = 0;
+                        item.NotificationStatus = (int)NotificationStatus.Unselected;
                     }
                     GroupedDepartures.Add(item);
                 }
@@ -594,17 +596,17 @@ namespace CalneTix.Core.ViewModels
                         item.Pinned = true;
                         if (item.Version > PinnedFlights.FirstOrDefault(x => x.FlightId == item.FlightId).CurrentVersion)
                         {
-                            item.NotificationStatus = 2;
+                            item.NotificationStatus = (int)NotificationStatus.NotificationOnly;
                         }
                         else
                         {
-                            item.NotificationStatus = 1;
+                            item.NotificationStatus = (int)NotificationStatus.Observing;
                         }
                     }
                     else
                     {
                         item.Pinned = false;
-                        item.NotificationStatus = 0;
+                        item.NotificationStatus = (int)NotificationStatus.Unselected;
                     }
                     GroupedDepartures.Add(item);
                 }
@@ -620,17 +622,17 @@ namespace CalneTix.Core.ViewModels
                             item.Pinned = true;
                             if (item.Version > PinnedFlights.FirstOrDefault(x => x.FlightId == item.FlightId).CurrentVersion)
                             {
-                                item.NotificationStatus = 2;
+                                item.NotificationStatus = (int)NotificationStatus.NotificationOnly;
                             }
                             else
                             {
-                                item.NotificationStatus = 1;
+                                item.NotificationStatus = (int)NotificationStatus.Observing;
                             }
                         }
                         else
                         {
                             item.Pinned = false;
-                            item.NotificationStatus = 0;
+                            item.NotificationStatus = (int)NotificationStatus.Unselected;
                         }
                     }
                     TableItemGroupDepartures.Add(group);
@@ -724,17 +726,17 @@ namespace CalneTix.Core.ViewModels
                     item.Pinned = true;
                     if (item.Version > PinnedFlights.FirstOrDefault(x => x.FlightId == item.FlightId).CurrentVersion)
                     {
-                        item.NotificationStatus = 2;
+                        item.NotificationStatus = (int)NotificationStatus.NotificationOnly;
                     }
                     else
                     {
-                        item.NotificationStatus = 1;
+                        item.NotificationStatus = (int)NotificationStatus.Observing;
                     }
                 }
                 else
                 {
                     item.Pinned = false;
-                    item.NotificationStatus = 0;
+                    item.NotificationStatus = (int)NotificationStatus.Unselected;
                 }
                 GroupedArrivals.Add(item);
             }
@@ -755,17 +757,17 @@ namespace CalneTix.Core.ViewModels
                             item.Pinned = true;
                             if (item.Version > PinnedFlights.FirstOrDefault(x => x.FlightId == item.FlightId).CurrentVersion)
                             {
-                                item.NotificationStatus = 2;
+                                item.NotificationStatus = (int)NotificationStatus.NotificationOnly;
                             }
                             else
                             {
-                                item.NotificationStatus = 1;
+                                item.NotificationStatus = (int)NotificationStatus.Observing;
                             }
                         }
                         else
                         {
                             item.Pinned = false;
-                            item.NotificationStatus = 0;
+                            item.NotificationStatus = (int)NotificationStatus.Unselected;
                         }
                         tableGroup.FlightItems.Add(item);
                     }
@@ -816,17 +818,17 @@ namespace CalneTix.Core.ViewModels
                         item.Pinned = true;
                         if (item.Version > PinnedFlights.FirstOrDefault(x => x.FlightId == item.FlightId).CurrentVersion)
                         {
-                            item.NotificationStatus = 2;
+                            item.NotificationStatus = (int)NotificationStatus.NotificationOnly;
                         }
                         else
                         {
-                            item.NotificationStatus = 1;
+                            item.NotificationStatus = (int)NotificationStatus.Observing;
                         }
                     }
                     else
                     {
                         item.Pinned = false;
-                        item.NotificationStatus = 0;
+                        item.NotificationStatus = (int)NotificationStatus.Unselected;
                     }
                     GroupedArrivals.Add(item);
                 }
@@ -974,17 +976,17 @@ namespace CalneTix.Core.ViewModels
                         item.Pinned = true;
                         if (item.Version > PinnedFlights.FirstOrDefault(x => x.FlightId == item.FlightId).CurrentVersion)
                         {
-                            item.NotificationStatus = 2;
+                            item.NotificationStatus = (int)NotificationStatus.NotificationOnly;
                         }
                         else
                         {
-                            item.NotificationStatus = 1;
+                            item.NotificationStatus = (int)NotificationStatus.Observing;
                         }
                     }
                     else
                     {
                         item.Pinned = false;
-                        item.NotificationStatus = 0;
+                        item.NotificationStatus = (int)NotificationStatus.Unselected;
                     }
                     GroupedArrivals.Add(item);
                 }
@@ -1002,17 +1004,17 @@ namespace CalneTix.Core.ViewModels
                                 item.Pinned = true;
                                 if (item.Version > PinnedFlights.FirstOrDefault(x => x.FlightId == item.FlightId).CurrentVersion)
                                 {
-                                    item.NotificationStatus = 2;
+                                    item.NotificationStatus = (int)NotificationStatus.NotificationOnly;
                                 }
                                 else
                                 {
-                                    item.NotificationStatus = 1;
+                                    item.NotificationStatus = (int)NotificationStatus.Observing;
                                 }
                             }
                             else
                             {
                                 item.Pinned = false;
-                                item.NotificationStatus = 0;
+                                item.NotificationStatus = (int)NotificationStatus.Unselected;
                             }
                         }
                         TableItemGroupArrivals.Add(group);
@@ -1114,17 +1116,17 @@ namespace CalneTix.Core.ViewModels
                     item.Pinned = true;
                     if (item.Version > PinnedFlights.FirstOrDefault(x => x.FlightId == item.FlightId).CurrentVersion)
                     {
-                        item.NotificationStatus = 2;
+                        item.NotificationStatus = (int)NotificationStatus.NotificationOnly;
                     }
                     else
                     {
-                        item.NotificationStatus = 1;
+                        item.NotificationStatus = (int)NotificationStatus.Observing;
                     }
                 }
                 else
                 {
                     item.Pinned = false;
-                    item.NotificationStatus = 0;
+                    item.NotificationStatus = (int)NotificationStatus.Unselected;
                 }
                 GroupedPersonal.Add(item);
             }
@@ -1143,17 +1145,17 @@ namespace CalneTix.Core.ViewModels
                         item.Pinned = true;
                         if (item.Version > PinnedFlights.FirstOrDefault(x => x.FlightId == item.FlightId).CurrentVersion)
                         {
-                            item.NotificationStatus = 2;
+                            item.NotificationStatus = (int)NotificationStatus.NotificationOnly;
                         }
                         else
                         {
-                            item.NotificationStatus = 1;
+                            item.NotificationStatus = (int)NotificationStatus.Observing;
                         }
                     }
                     else
                     {
                         item.Pinned = false;
-                        item.NotificationStatus = 0;
+                        item.NotificationStatus = (int)NotificationStatus.Unselected;
                     }
                     tableGroup.FlightItems.Add(item);
                 }
@@ -1202,7 +1204,7 @@ namespace CalneTix.Core.ViewModels
                 string flightIdDepartures = "";
                 if (PinnedFlights.Count > 0)
                 {
-                    foreach (var item in PinnedFlights.Where(p => p.FlightType == 1))
+                    foreach (var item in PinnedFlights.Where(p => p.FlightType == (int)Domain.Realm.FlightType.Arrival))
                     {
                         flightIdArrivals += item.FlightId + ",";
                     }
@@ -1220,7 +1222,7 @@ namespace CalneTix.Core.ViewModels
                     }
 
 
-                    foreach (var item in PinnedFlights.Where(p => p.FlightType == 2))
+                    foreach (var item in PinnedFlights.Where(p => p.FlightType == (int)Domain.Realm.FlightType.Departure))
                     {
                         flightIdDepartures += item.FlightId + ",";
                     }
@@ -1244,16 +1246,16 @@ namespace CalneTix.Core.ViewModels
                         {
                             if (item.Version > PinnedFlights.FirstOrDefault(x => x.FlightId == item.FlightId).CurrentVersion)
                             {
-                                item.NotificationStatus = 2;
+                                item.NotificationStatus = (int)NotificationStatus.NotificationOnly;
                             }
                             else
                             {
-                                item.NotificationStatus = 1;
+                                item.NotificationStatus = (int)NotificationStatus.Observing;
                             }
                         }
                         else 
                         {
-                            item.NotificationStatus = 0;
+                            item.NotificationStatus = (int)NotificationStatus.Unselected;
                         }
                         GroupedPersonal.Add(item);
                     }
@@ -1269,17 +1271,17 @@ namespace CalneTix.Core.ViewModels
                                 item.Pinned = true;
                                 if (item.Version > PinnedFlights.FirstOrDefault(x => x.FlightId == item.FlightId).CurrentVersion)
                                 {
-                                    item.NotificationStatus = 2;
+                                    item.NotificationStatus = (int)NotificationStatus.NotificationOnly;
                                 }
                                 else
                                 {
-                                    item.NotificationStatus = 1;
+                                    item.NotificationStatus = (int)NotificationStatus.Observing;
                                 }
                             }
                             else
                             {
                                 item.Pinned = false;
-                                item.NotificationStatus = 0;
+                                item.NotificationStatus = (int)NotificationStatus.Unselected;
                             }
                         }
                         TabledItemGroupPersonals.Add(group);
@@ -1586,9 +1588,9 @@ namespace CalneTix.Core.ViewModels
                         Terminal = flight.Terminal,
                         TerminalStatus = flight.Status,
                         DateString = group,
-                        RowType = 1,
+                        RowType = (int)FlightListAdapterDataType.Data,
                         Pinned = false,
-                        FlightType = 1,
+                        FlightType = (int)Domain.Realm.FlightType.Arrival,
                         Version = flight.Version
                     };
 
@@ -1671,9 +1673,9 @@ namespace CalneTix.Core.ViewModels
                         Terminal = flight.Terminal,
                         TerminalStatus = flight.Status,
                         DateString = group,
-                        RowType = 1,
+                        RowType = (int)FlightListAdapterDataType.Data,
                         Pinned = false,
-                        FlightType = 1,
+                        FlightType = (int)Domain.Realm.FlightType.Arrival,
                         Version = flight.Version
                     };
 
@@ -1761,9 +1763,9 @@ namespace CalneTix.Core.ViewModels
                         Terminal = flight.Terminal,
                         TerminalStatus = flight.Status,
                         DateString = group,
-                        RowType = 1,
+                        RowType = (int)FlightListAdapterDataType.Data,
                         Pinned = false,
-                        FlightType = 2,
+                        FlightType = (int)Domain.Realm.FlightType.Departure,
                         Version = flight.Version
                     };
 
@@ -1848,9 +1850,9 @@ namespace CalneTix.Core.ViewModels
                         Terminal = flight.Terminal,
                         TerminalStatus = flight.Status,
                         DateString = group,
-                        RowType = 1,
+                        RowType = (int)FlightListAdapterDataType.Data,
                         Pinned = false,
-                        FlightType = 2,
+                        FlightType = (int)Domain.Realm.FlightType.Departure,
                         Version = flight.Version
                     };
 
@@ -1910,12 +1912,12 @@ namespace CalneTix.Core.ViewModels
                     if (flight.Destination != null)
                     {
                         city = flight.Destination.Name;
-                        flightType = 2;
+                        flightType = (int)Domain.Realm.FlightType.Departure;
                     }
                     else
                     {
                         city = flight.Origin.Name;
-                        flightType = 1;
+                        flightType = (int)Domain.Realm.FlightType.Arrival;
                     }
 
                     string flighttime = "";
@@ -1953,7 +1955,7 @@ namespace CalneTix.Core.ViewModels
                         Terminal = flight.Terminal,
                         TerminalStatus = flight.Status,
                         DateString = group,
-                        RowType = 1,
+                        RowType = (int)FlightListAdapterDataType.Data,
                         Version = flight.Version,
                         FlightType = flightType,
                         Pinned = false
@@ -2008,12 +2010,12 @@ namespace CalneTix.Core.ViewModels
                     if (flight.Destination != null)
                     {
                         city = flight.Destination.Name;
-                        flightType = 2;
+                        flightType = (int)Domain.Realm.FlightType.Departure;
                     }
                     else
                     {
                         city = flight.Origin.Name;
-                        flightType = 1;
+                        flightType = (int)Domain.Realm.FlightType.Arrival;
                     }
 
                     string flighttime = "";
@@ -2051,7 +2053,7 @@ namespace CalneTix.Core.ViewModels
                         Terminal = flight.Terminal,
                         TerminalStatus = flight.Status,
                         DateString = group,
-                        RowType = 1,
+                        RowType = (int)FlightListAdapterDataType.Data,
                         Version = flight.Version,
                         FlightType = flightType,
                         Pinned = false

@@ -99,7 +99,7 @@ namespace LanreRix.Droid
             switch (rowType)
             {
 
-                case 0:
+                case (int)FlightListAdapterDataType.Separator:
 
                     if (convertView == null)
                     {

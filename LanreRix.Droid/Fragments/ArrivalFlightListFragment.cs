@@ -182,7 +182,7 @@ namespace LanreRix.Droid.Fragments
             //start the detail activity
             var intent = new Intent(Activity, typeof(FlightDetailActivity));
             intent.PutExtra("flightId", item.FlightId);
-            intent.PutExtra("flightType", 1);
+            intent.PutExtra("flightType", (int)Domain.Realm.FlightType.Arrival);
             Activity.StartActivity(intent);
         }
     }

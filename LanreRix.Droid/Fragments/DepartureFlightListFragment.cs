@@ -193,7 +193,7 @@ namespace LanreRix.Droid.Fragments
             //start the detail activity
             var intent = new Intent(Activity, typeof(FlightDetailActivity));
             intent.PutExtra("flightId", item.FlightId);
-            intent.PutExtra("flightType", 2);
+            intent.PutExtra("flightType", (int)Domain.Realm.FlightType.Departure);
             Activity.StartActivity(intent);
         }
     }

@@ -79,7 +79,6 @@ namespace LanreRix.Droid
                 base.OnCreate(bundle);
                 
                 currentFlightId = Intent.GetLongExtra("flightId", 0);
-                string message = Intent.GetStringExtra("message");
                 currentFlightType = Intent.GetIntExtra("flightType", 0);
 
                 InitializeLocationManager();
@@ -527,7 +526,7 @@ namespace LanreRix.Droid
             double latAirport = 48.685839;
             double lonAirport = 9.200473;
 
-            var distanceToAirport = (double)8000;
+            double distanceToAirport = 8000;
             if (currentLocation != null)
             {
                 distanceToAirport = GeolocationUtils.GetDistance(latAirport, lonAirport, currentLocation.Latitude, currentLocation.Longitude, GeolocationUtils.DistanceUnit.Kilometers);

@@ -110,7 +110,6 @@ namespace LanreRix.Droid
             base.OnNewIntent(intent);
 
             var flightId = intent.GetLongExtra("flightId", 0);
-            var message = intent.GetStringExtra("message");
             var flightType = intent.GetIntExtra("flightType", 0);
 
             if (flightId != 0)
@@ -131,7 +130,6 @@ namespace LanreRix.Droid
             currentLanguage = viewModel.GetCurrentLanguage();
 
             var flightId = Intent.GetLongExtra("flightId", 0);
-            var message = Intent.GetStringExtra("message");
             var flightType = Intent.GetIntExtra("flightType", 0);
 
             base.OnCreate(bundle);
@@ -294,9 +292,8 @@ namespace LanreRix.Droid
                 {
                     webViewMenu.Reload();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    var message = ex.Message;
                 }
 
                 progress.Hide();
@@ -411,8 +408,6 @@ namespace LanreRix.Droid
 
         public bool IsNetworkReachable()
         {
-            var current = Plugin.Connectivity.CrossConnectivity.Current;
-
             activeConnection = connectivityManager.ActiveNetworkInfo;
 
             if ((activeConnection != null) && activeConnection.IsConnected)
@@ -607,9 +602,8 @@ namespace LanreRix.Droid
                         viewModel.LoadArrivalsBySearchCriteria(searchText);
                         adapter.ReloadFlights(viewModel.GroupedArrivals.ToList());
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        var messae = ex.Message;
                         throw;
                     }
 
@@ -644,9 +638,8 @@ namespace LanreRix.Droid
                         viewModel.LoadDeparturesBySearchCriteria(searchText);
                         adapter.ReloadFlights(viewModel.GroupedDepartures.ToList());
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        var messae = ex.Message;
                         throw;
                     }
 
@@ -682,9 +675,8 @@ namespace LanreRix.Droid
                         viewModel.LoadPersonalsBySearchCriteria(searchText);
                         adapter.ReloadFlights(viewModel.GroupedPersonal.ToList());
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        var messae = ex.Message;
                         throw;
                     }
 
@@ -825,8 +817,6 @@ namespace LanreRix.Droid
             {
                 for (int i = 0; i < pinnedFlights.Count; i++)
                 {
-                    var days = (now - pinnedFlights[i].ValidUntil).TotalDays;
-
                     if ((now - pinnedFlights[i].ValidUntil).TotalDays < 3)
                     {
                         updatedPinnedFlights.Add(pinnedFlights[i]);

@@ -41,7 +41,6 @@ namespace CalneTix.Core.Services
                 var result = await client.GetAsync(new Uri(this.urlHub + "/Apps/DalteDor/Flights/GetArrivals?from=" + ConvertDateTime() + "&till=2055-01-01&includeExpired=true&pagesize=" + pageSize + "&page=" + currentPage));
                 if (result.StatusCode != System.Net.HttpStatusCode.OK)
                 {
-                    string content = await result.Content.ReadAsStringAsync();
                     return null;
                 }
                 string jsonContent = await result.Content.ReadAsStringAsync();
@@ -68,7 +67,6 @@ namespace CalneTix.Core.Services
                 var result = await client.GetAsync(new Uri(this.urlHub + "/Apps/DalteDor/Flights/GetDepartures?from=" + ConvertDateTime() + "&till=2055-01-01&includeExpired=true&pagesize=" + pageSize + "&page=" + currentPage));
                 if (result.StatusCode != System.Net.HttpStatusCode.OK)
                 {
-                    string content = await result.Content.ReadAsStringAsync();
                     return null;
                 }
                 
@@ -92,7 +90,6 @@ namespace CalneTix.Core.Services
                     var result = await client.GetAsync(new Uri(this.urlHub + "/Apps/DalteDor/Flights/Get/" + id.ToString()));
                     if (result.StatusCode != System.Net.HttpStatusCode.OK)
                     {
-                        string content = await result.Content.ReadAsStringAsync();
                         return null;
                     }
                     
@@ -123,7 +120,6 @@ namespace CalneTix.Core.Services
                 var result = await client.GetAsync(new Uri(this.urlHub + "/Apps/DalteDor/SecurityCheckpoints/GetWaitTimes"));
                 if (result.StatusCode != System.Net.HttpStatusCode.OK)
                 {
-                    string content = await result.Content.ReadAsStringAsync();
                     return null;
                 }
                 
@@ -147,7 +143,6 @@ namespace CalneTix.Core.Services
                     var result = await client.GetAsync(new Uri(this.urlHub + "/Apps/DalteDor/Airlines/Get/"));
                     if (result.StatusCode != System.Net.HttpStatusCode.OK)
                     {
-                        string content = await result.Content.ReadAsStringAsync();
                         return new List<AirportHubResponseAirline>(); 
                     }
                     
@@ -178,7 +173,6 @@ namespace CalneTix.Core.Services
                 var result = await client.GetAsync(new Uri(this.urlHub + "/Apps/DalteDor/Flights/GetMultiple/" + flightIdParameter));
                 if (result.StatusCode != System.Net.HttpStatusCode.OK)
                 {
-                    string content = await result.Content.ReadAsStringAsync();
                     return null;
                 }
                 
@@ -204,7 +198,6 @@ namespace CalneTix.Core.Services
                 var result = await client.GetAsync(new Uri(this.urlHub + "/Apps/DalteDor/Flights/GetMultiple/" + flightIdParameter));
                 if (result.StatusCode != System.Net.HttpStatusCode.OK)
                 {
-                    string content = await result.Content.ReadAsStringAsync();
                     return null;
                 }
                 
@@ -230,7 +223,6 @@ namespace CalneTix.Core.Services
                 var result = await client.GetAsync(new Uri(this.urlHub + "/Apps/DalteDor/Airlines/GetAircraftImages/" + airlineCode + "/" + aircraftCode));
                 if (result.StatusCode != System.Net.HttpStatusCode.OK)
                 {
-                    string content = await result.Content.ReadAsStringAsync();
                     return null; 
                 }
                 

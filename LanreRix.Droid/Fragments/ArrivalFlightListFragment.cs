@@ -172,7 +172,7 @@ namespace LanreRix.Droid.Fragments
         public override async void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
-            ListView.Scroll += new EventHandler<Android.Widget.AbsListView.ScrollEventArgs>(ListView_Scroll);
+            ListView.Scroll += ListView_Scroll;
         }
 
         public override void OnListItemClick(ListView l, View v, int position, long id)

@@ -182,7 +182,7 @@ namespace LanreRix.Droid.Fragments
         public override async void OnViewCreated(View view, Bundle savedInstanceState)
         {
             base.OnViewCreated(view, savedInstanceState);
-            ListView.Scroll += new EventHandler<Android.Widget.AbsListView.ScrollEventArgs>(ListView_Scroll);
+            ListView.Scroll += ListView_Scroll;
             linearLayoutStatus = Activity.FindViewById<LinearLayout>(Resource.Id.StatusLayout);
         }
 

@@ -25,17 +25,16 @@ namespace LanreRix.Droid.PlatformSpecific
 
             foreach (string key in data.Keys)
             {
-                string realKey = key;
                 string value = data[key];
-                if (realKey.Equals("message"))
+                if (key.Equals("message"))
                 {
                     messageText = value;
                 }
-                if (realKey.Equals("ams"))
+                if (key.Equals("ams"))
                 {
                     flightId = Convert.ToInt64(value);
                 }
-                if (realKey.Equals("flightType"))
+                if (key.Equals("flightType"))
                 {
                     flightType = Convert.ToInt32(value);
                 }

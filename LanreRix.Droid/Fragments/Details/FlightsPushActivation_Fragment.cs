@@ -100,13 +100,13 @@ namespace LanreRix.Droid.Fragments.Details
             {
                 checkBoxPinned.Checked = false;
                 textViewButtonText.Text = viewModel.Translations["Activate_Push"];
-                viewModel.UpdatePinnedFlights((long)viewModel.FlightDetails.Flight.AmsId, false, viewModel.FlightType);
+                viewModel.UpdatePinnedFlights(viewModel.FlightDetails.Flight.AmsId, false, viewModel.FlightType);
             }
             else
             {
                 checkBoxPinned.Checked = true;
                 textViewButtonText.Text = viewModel.Translations["Deactivate_Push"];
-                viewModel.UpdatePinnedFlights((long)viewModel.FlightDetails.Flight.AmsId, true, viewModel.FlightType);
+                viewModel.UpdatePinnedFlights(viewModel.FlightDetails.Flight.AmsId, true, viewModel.FlightType);
             }
             await notifications.RegisterPushForFlight(this.Activity);
         }
@@ -116,12 +116,12 @@ namespace LanreRix.Droid.Fragments.Details
             if (checkBoxPinned.Checked)
             {
                 textViewButtonText.Text = viewModel.Translations["Deactivate_Push"];
-                viewModel.UpdatePinnedFlights((long)viewModel.FlightDetails.Flight.AmsId, true, viewModel.FlightType);
+                viewModel.UpdatePinnedFlights(viewModel.FlightDetails.Flight.AmsId, true, viewModel.FlightType);
             }
             else
             {
                 textViewButtonText.Text = viewModel.Translations["Activate_Push"];
-                viewModel.UpdatePinnedFlights((long)viewModel.FlightDetails.Flight.AmsId, false, viewModel.FlightType);
+                viewModel.UpdatePinnedFlights(viewModel.FlightDetails.Flight.AmsId, false, viewModel.FlightType);
             }
             await notifications.RegisterPushForFlight(this.Activity);
         }

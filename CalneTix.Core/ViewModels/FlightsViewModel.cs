@@ -1302,16 +1302,15 @@ namespace CalneTix.Core.ViewModels
             {
                 PersonalFlights.Add(flightItem);
                 GroupedPersonal.Clear();
-                var sgPersonalFlights = GenerateGroupedDataPersonal(PersonalFlights);
-                foreach (var item in sgPersonalFlights)
+                var itemsGrouped = GenerateGroupedDataPersonal(PersonalFlights);
+                foreach (var item in itemsGrouped)
                 {
                     try
                     {
                         GroupedPersonal.Add(item);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        var test = ex.Message;
                     }
                 }
 
@@ -1326,16 +1325,15 @@ namespace CalneTix.Core.ViewModels
             {
                 PersonalFlights.Remove(flightItem);
                 GroupedPersonal.Clear();
-                var sgPersonalFlights = GenerateGroupedDataPersonal(PersonalFlights);
-                foreach (var item in sgPersonalFlights)
+                var itemsGrouped = GenerateGroupedDataPersonal(PersonalFlights);
+                foreach (var item in itemsGrouped)
                 {
                     try
                     {
                         GroupedPersonal.Add(item);
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        var test = ex.Message;
                     }
                 }
 

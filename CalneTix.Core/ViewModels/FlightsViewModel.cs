@@ -130,12 +130,12 @@ namespace CalneTix.Core.ViewModels
             if (PinnedFlights == null)
                 PinnedFlights = new List<PinnedFlightItem>();
             await CheckAirlines();
-            await UpdateArrivalFlights();
-            await UpdateDepartureFlights();
-            await UpdatePersonalFlights();
+            var synced = await UpdateArrivalFlights();
+            synced &= await UpdateDepartureFlights();
+            synced &= await UpdatePersonalFlights();
 
             IsBusy = false;
-            IsSynced = true;
+            IsSynced = synced;
         }
 
         #endregion Initial-Sync
@@ -551,7 +551,7 @@ namespace CalneTix.Core.ViewModels
         /// <summary>
         /// Fill Flights with Data and sets Refresh flag to false
         /// </summary>
-        public async Task UpdateDepartureFlights()
+        public async Task<bool> UpdateDepartureFlights()
         {
             Departures.Clear();
             GroupedDepartures.Clear();
@@ -638,14 +638,11 @@ namespace CalneTix.Core.ViewModels
                     TableItemGroupDepartures.Add(group);
                 }
 
+                return true;
             }
             catch (Exception ex)
             {
-                return;
-            }
-            finally
-            {
-                IsBusy = false;
+                return false;
             }
         }
 
@@ -662,10 +659,10 @@ namespace CalneTix.Core.ViewModels
             IsSynced = false;
             IsBusy = true;
 
-            await UpdateDepartureFlights();
+            var synced = await UpdateDepartureFlights();
 
             IsBusy = false;
-            IsSynced = true;
+            IsSynced = synced;
         }
 
         #endregion departure
@@ -938,7 +935,7 @@ namespace CalneTix.Core.ViewModels
         /// <summary>
         /// Fill Flights with Data and sets Refresh flag to false
         /// </summary>
-        private async Task UpdateArrivalFlights()
+        private async Task<bool> UpdateArrivalFlights()
         {
             Arrivals.Clear();
             GroupedArrivals.Clear();
@@ -1021,14 +1018,11 @@ namespace CalneTix.Core.ViewModels
                     }
                 }
 
+                return true;
             }
             catch (Exception ex)
             {
-                return;
-            }
-            finally
-            {
-                IsBusy = false;
+                return false;
             }
         }
 
@@ -1045,10 +1039,10 @@ namespace CalneTix.Core.ViewModels
             IsSynced = false;
             IsBusy = true;
 
-            await UpdateArrivalFlights();
+            var synced = await UpdateArrivalFlights();
 
             IsBusy = false;
-            IsSynced = true;
+            IsSynced = synced;
         }
 
         #endregion arrivals
@@ -1176,16 +1170,16 @@ namespace CalneTix.Core.ViewModels
             IsSynced = false;
             IsBusy = true;
 
-            await UpdatePersonalFlights();
+            var synced = await UpdatePersonalFlights();
 
             IsBusy = false;
-            IsSynced = true;
+            IsSynced = synced;
         }
 
         /// <summary>
         /// Fill Flights with Data and sets Refresh flag to false
         /// </summary>
-        private async Task UpdatePersonalFlights()
+        private async Task<bool> UpdatePersonalFlights()
         {
             PersonalFlights.Clear();
             GroupedPersonal.Clear();
@@ -1288,10 +1282,11 @@ namespace CalneTix.Core.ViewModels
                     }
                 }
 
-
+                return true;
             }
             catch (Exception ex)
             {
+                return false;
             }
         }
 
@@ -1361,10 +1356,6 @@ namespace CalneTix.Core.ViewModels
             catch (Exception ex)
             {
                 return;
-            }
-            finally
-            {
-                IsBusy = false;
             }
         }
         #endregion AirlinesData
@@ -2257,10 +2248,6 @@ namespace CalneTix.Core.ViewModels
             }
             catch(Exception e)
             {
-            }
-            finally
-            {
-                IsBusy = false;
             }
         }
     }

@@ -111,6 +111,33 @@ namespace LanreRix.Tests
             Assert.False(viewModel.GroupedArrivals.Single(r => r.FlightId == 2).Pinned);
         }
 
+        [Fact]
+        public async Task SyncStaysBusyUntilEveryListIsLoadedAndIsNotReportedWhenTheHubFails()
+        {
+            using var hub = TestHub.Start(Data);
+            new LanreRix.Droid.Application(IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer).OnCreate();
+            var viewModel = ServiceContainer.Resolve<FlightsViewModel>();
+            var busyWhileLoadingDepartures = new List<bool>();
+            viewModel.GroupedDepartures.CollectionChanged += (sender, e) => busyWhileLoadingDepartures.Add(viewModel.IsBusy);
+
+            await viewModel.ExecuteSyncInitsCommand();
+            Assert.True(viewModel.IsSynced);
+            Assert.NotEmpty(busyWhileLoadingDepartures);
+            Assert.All(busyWhileLoadingDepartures, Assert.True);
+
+            await viewModel.UpdatePinnedFlights(2, true, 1);
+            File.WriteAllText(hub.DataFile, "{");
+            await viewModel.ExecuteSyncArrivalsCommand();
+            Assert.False(viewModel.IsSynced);
+            await viewModel.ExecuteSyncDeparturesCommand();
+            Assert.False(viewModel.IsSynced);
+            await viewModel.ExecuteSyncPersonalsCommand();
+            Assert.False(viewModel.IsSynced);
+            await viewModel.ExecuteSyncInitsCommand();
+            Assert.False(viewModel.IsSynced);
+            Assert.False(viewModel.IsBusy);
+        }
+
         private sealed class LoadMoreProbe : FlightsViewModel
         {
             public LoadMoreProbe() : base("Android")

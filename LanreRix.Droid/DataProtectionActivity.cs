@@ -209,7 +209,6 @@ namespace LanreRix.Droid
                 base.OnBackPressed();
                 viewModel.CurrentStack -= 1;
                 Console.WriteLine("CurrentStack: " + viewModel.CurrentStack);
-                base.OnBackPressed();
             }
         }
     }

@@ -220,7 +220,6 @@ namespace LanreRix.Droid
                 base.OnBackPressed();
                 viewModel.CurrentStack -= 1;
                 Console.WriteLine("CurrentStack: " + viewModel.CurrentStack);
-                base.OnBackPressed();
             }
         }
 
@@ -479,6 +478,10 @@ namespace LanreRix.Droid
                     }
 
                     var transaction = FragmentManager.BeginTransaction();
+                    for (int i = 0; FragmentManager.FindFragmentByTag(i.ToString()) != null; i++)
+                    {
+                        transaction.Remove(FragmentManager.FindFragmentByTag(i.ToString()));
+                    }
                     int counter = 0;
                     foreach (var fragment in blocksFragmentList)
                     {

@@ -521,7 +521,7 @@ namespace LanreRix.Droid
                     break;
 
                 case 1:
-                    departureFragment.IsChangingTab = true;
+                    arrivalFragment.IsChangingTab = true;
                     departureFragment.IsChangingTab = true;
                     searchViewFlights.SetQuery("", false);
                     searchViewFlights.Iconified = true;

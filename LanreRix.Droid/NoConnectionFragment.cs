@@ -28,8 +28,8 @@ namespace LanreRix.Droid
         private void SetDialogPosition()
         {
             var displayMetrics = Resources.DisplayMetrics;
-            var dialogWidthPixels = displayMetrics.Density * displayMetrics.WidthPixels;
-            var dialogHeightPixels = (displayMetrics.Density * displayMetrics.HeightPixels);
+            var dialogWidthPixels = displayMetrics.WidthPixels;
+            var dialogHeightPixels = displayMetrics.HeightPixels;
             int width = Convert.ToInt32(dialogWidthPixels);
             int height = Convert.ToInt32(dialogHeightPixels);
 

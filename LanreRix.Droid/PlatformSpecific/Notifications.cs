@@ -48,7 +48,7 @@ namespace LanreRix.Droid.PlatformSpecific
                 }
                 catch (Exception queryEx)
                 {
-                    
+                    Android.Widget.Toast.MakeText(context, queryEx.Message, Android.Widget.ToastLength.Long).Show();
                 }
 
             }

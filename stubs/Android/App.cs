@@ -415,13 +415,20 @@ namespace Android.App
         {
             return new FragmentTransaction(this);
         }
+
+        public Fragment FindFragmentByTag(string tag)
+        {
+            return Fragments.LastOrDefault(f => f.Tag == tag);
+        }
     }
 
-    /// <summary>Committed at once: each fragment's view is in its container when Commit returns.</summary>
+    /// <summary>Committed at once: removed fragments leave the manager and are destroyed, then each added
+    /// fragment's view is in its container when Commit returns.</summary>
     public class FragmentTransaction : Java.Lang.Object
     {
         private readonly FragmentManager manager;
         private readonly List<(int Container, Fragment Fragment, string Tag)> added = new List<(int, Fragment, string)>();
+        private readonly List<Fragment> removed = new List<Fragment>();
 
         internal FragmentTransaction(FragmentManager manager)
         {
@@ -434,8 +441,20 @@ namespace Android.App
             return this;
         }
 
+        public FragmentTransaction Remove(Fragment fragment)
+        {
+            removed.Add(fragment);
+            return this;
+        }
+
         public int Commit()
         {
+            foreach (var fragment in removed)
+            {
+                manager.Fragments.Remove(fragment);
+                fragment.OnDestroy();
+            }
+            removed.Clear();
             foreach (var (containerId, fragment, tag) in added)
             {
                 var container = containerId == 0 ? null : manager.Activity.FindViewById<ViewGroup>(containerId)

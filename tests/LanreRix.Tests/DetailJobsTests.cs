@@ -118,9 +118,13 @@ namespace LanreRix.Tests
             using var app = AppSession.Start(null, Consented);
             app.Run("tab 1");
             app.Run("item list 1");                                                  // LH 2302 (3001)
-            var refused = app.Run("tap linearLayoutPushHandling");                   // no token yet: the hub refuses, the app goes on
+            var consentHandlers = typeof(FlightsViewModel).GetField("DataProtectionAccepted", BindingFlags.Instance | BindingFlags.NonPublic);
+            app.Run("tap buttonRefresh");                                            // the refreshed blocks replace the old ones
+            Assert.Single(((Delegate)consentHandlers.GetValue(ServiceContainer.Resolve<FlightsViewModel>())).GetInvocationList());
+            var refused = app.Run("tap linearLayoutPushHandling");                   // no token yet: the hub refuses, the app goes on and says so
             Assert.Contains("CheckBox#checkboxPinned [x]", refused);
             Assert.DoesNotContain("crash:", refused);
+            Assert.Contains("toast:", refused);
             Assert.Empty(Registrations(app));
 
             app.Run("token abc");
@@ -139,7 +143,6 @@ namespace LanreRix.Tests
             Assert.DoesNotContain("3002", Setting(app, "pinned_key"));
             Assert.DoesNotContain("img=pin_", app.Run("back").Split('\n').Single(l => l.Contains("\"LX 1073  Swiss\"")));
             Assert.DoesNotContain("LX 1073", app.Run("tab 2"));
-            var consentHandlers = typeof(FlightsViewModel).GetField("DataProtectionAccepted", BindingFlags.Instance | BindingFlags.NonPublic);
             Assert.Null(consentHandlers.GetValue(ServiceContainer.Resolve<FlightsViewModel>()));   // the closed detail screens let go of the view model
         }
 
@@ -205,7 +208,11 @@ namespace LanreRix.Tests
         public void ContactButtonsAndContentLinksLeaveTheAppAsCallAndViewIntents()
         {
             using var app = AppSession.Start(AllBlocks);
+            File.WriteAllText(app.Hub.DataFile, AllBlocks.Replace(", \"Link\": \"http://www.airport.example/alt\"", ""));
             app.Run("item list 1");
+            Assert.Contains("toast:", app.Run("tap LinearLayoutActionLink@2"));       // a link text without its link
+            File.WriteAllText(app.Hub.DataFile, AllBlocks);
+            app.Run("tap buttonRefresh");
 
             Assert.Contains("outside: CALL tel:+49 69 1", app.Run("tap buttonAirlinePhone"));
             Assert.Contains("outside: VIEW http://www.lufthansa.example", app.Run("tap buttonWebsite"));

@@ -118,7 +118,7 @@ namespace LanreRix.Droid.Fragments.Details
             }
             catch (Exception e1)
             {
-
+                Toast.MakeText(Activity, e1.Message, ToastLength.Long).Show();
             }
         }
 

@@ -38,8 +38,9 @@ namespace LanreRix.Droid.Fragments.Details
                 callIntent.SetData(Android.Net.Uri.Parse("tel:" + viewModel.FlightDetails.Airline.BaggageClaim));
                 StartActivity(callIntent);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Toast.MakeText(Activity, ex.Message, ToastLength.Long).Show();
             }
         }
     }

@@ -45,8 +45,9 @@ namespace LanreRix.Droid.Fragments.Details
                 callIntent.SetData(Android.Net.Uri.Parse(viewModel.FlightDetails.Airline.Website));
                 StartActivity(callIntent);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Toast.MakeText(Activity, ex.Message, ToastLength.Long).Show();
             }
         }
 
@@ -58,8 +59,9 @@ namespace LanreRix.Droid.Fragments.Details
                 callIntent.SetData(Android.Net.Uri.Parse("tel:" + viewModel.FlightDetails.Airline.Phone));
                 StartActivity(callIntent);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Toast.MakeText(Activity, ex.Message, ToastLength.Long).Show();
             }
         }
     }
